@@ -466,7 +466,6 @@ public class TodoItemAppService :
         DirectoryHelper.CreateIfNotExists(dir);
 
         var fileName = Path.Combine(dir, GuidGenerator.Create().ToString("N"));
-        ExcelPackage.LicenseContext = LicenseContext.NonCommercial;
 
         using (var package = new ExcelPackage())
         {
@@ -515,7 +514,7 @@ public class TodoItemAppService :
                 worksheet.Cells[i + 1 + 1, 10].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Left;
             }
 
-            await package.SaveAsAsync(new FileInfo(fileName));
+            package.SaveAs(new FileInfo(fileName));
         }
 
         var bytes = await File.ReadAllBytesAsync(fileName);

@@ -1,0 +1,7 @@
+namespace Jalrinix.Todo.Plans;
+
+public enum MaintenancePlanState
+{
+    Create,
+    Generate
+}

@@ -1,0 +1,7 @@
+namespace Jalrinix.Todo.Projects;
+
+public enum MaintenanceProjectDetailState
+{
+    None,
+    Completed
+}

@@ -1,0 +1,8 @@
+namespace Jalrinix.Todo.Projects;
+
+public enum MaintenanceProjectState
+{
+    None,
+    Processing,
+    Completed
+}

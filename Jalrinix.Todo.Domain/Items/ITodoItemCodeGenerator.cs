@@ -1,0 +1,6 @@
+namespace Jalrinix.Todo.Items;
+
+public interface ITodoItemCodeGenerator
+{
+    Task<string> CreateTodoItemCodeAsync();
+}

@@ -1,0 +1,8 @@
+using Volo.Abp.Domain.Repositories;
+
+namespace Jalrinix.Todo.Items;
+
+public interface ITodoItemSourceRepository : IRepository<TodoItemSource, Guid>
+{
+    Task<TodoItemSource> FindByNameAsync(string name);
+}

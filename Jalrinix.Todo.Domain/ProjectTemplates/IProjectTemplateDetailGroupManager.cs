@@ -1,0 +1,6 @@
+namespace Jalrinix.Todo.ProjectTemplates;
+
+public interface IProjectTemplateDetailGroupManager
+{
+    Task<bool> CheckNameAsync(Guid templateId, string name);
+}

@@ -1,0 +1,6 @@
+namespace Jalrinix.Todo.ProjectTemplates;
+
+public interface IProjectTemplateDetailManager
+{
+    Task<bool> CheckTitleAsync(Guid templateId, string title);
+}

@@ -1,0 +1,7 @@
+namespace Jalrinix.Todo.Projects;
+
+public interface IMaintenanceProjectManager
+{
+    Task SetHandInfoByPlanAsync(Guid planId, Guid deviceId, Guid execOrganizationUnitId, DateTime planStartTime,
+        DateTime planCompleteTime);
+}

@@ -1,0 +1,7 @@
+using Volo.Abp.Modularity;
+
+namespace Jalrinix.Todo;
+
+public class TodoDomainModule : AbpModule
+{
+}
