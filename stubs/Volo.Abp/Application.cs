@@ -26,11 +26,7 @@ namespace Volo.Abp.Application.Dtos
 
     public class ListResultDto<T>
     {
-        public IReadOnlyList<T> Items { get; set; } = new List<T>();
-
-        public ListResultDto()
-        {
-        }
+        public IReadOnlyList<T> Items { get; set; }
 
         public ListResultDto(IReadOnlyList<T> items)
         {
@@ -41,10 +37,6 @@ namespace Volo.Abp.Application.Dtos
     public class PagedResultDto<T> : ListResultDto<T>
     {
         public long TotalCount { get; set; }
-
-        public PagedResultDto()
-        {
-        }
 
         public PagedResultDto(long totalCount, IReadOnlyList<T> items) : base(items)
         {

@@ -188,7 +188,8 @@ namespace Microsoft.AspNetCore.Builder
                 EntityNotFoundException => (StatusCodes.Status404NotFound, exception.Message),
                 _ => (StatusCodes.Status500InternalServerError, "An internal error occurred during your request!")
             };
-            httpContext.RequestServices.GetRequiredService<ILoggerFactory>().CreateLogger("Volo.Abp.AspNetCore").LogError(exception, "{Message}", exception.Message);
+            httpContext.RequestServices.GetRequiredService<ILoggerFactory>().CreateLogger("Volo.Abp.AspNetCore")
+                .Log(status == StatusCodes.Status500InternalServerError ? LogLevel.Error : LogLevel.Warning, exception, "{Message}", exception.Message);
             return Results.Json(new { error = new { message } }, JsonOptions, statusCode: status);
         }
     }
