@@ -108,13 +108,12 @@ public class TodoProcessAppService(
             input.Title = todoItem!.Title;
         }
 
-        // The selected items are not attached to the new order here; they must be added afterwards
-        // with AddItemsAsync.
         var entity = await _todoProcessManager.CreateAsync(input.Title, input.Description, input.DutyOrganizationUnit,
             input.DutyOfficer, input.PBeginTime, input.PEndTime);
         entity.SetLevel(input.Level);
 
-        entity = await _todoProcessRepository.InsertAsync(entity);
+        entity = await _todoProcessRepository.InsertAsync(entity, autoSave: true);
+        await AddItemsAsync(new AddItemsDto { Id = entity.Id, Items = input.Items });
 
         return Map(entity);
     }

@@ -23,12 +23,8 @@ public class TodoProcessTests(TodoApi api)
         return [await One(), await One()];
     }
 
-    async Task<JsonElement> Order(Guid[] items, string unit = null)
-    {
-        var order = await Call("todoProcess/create", new { input = new { title = TodoApi.Unique("order"), dutyOrganizationUnit = unit, items } });
-        await Call("todoProcess/addItems", new { input = new { id = Id(order), items } });
-        return order;
-    }
+    Task<JsonElement> Order(Guid[] items, string unit = null) =>
+        Call("todoProcess/create", new { input = new { title = TodoApi.Unique("order"), dutyOrganizationUnit = unit, items } });
 
     [Fact]
     public async Task Order_create_add_remove_begin_update_get_list_delete()
@@ -38,6 +34,10 @@ public class TodoProcessTests(TodoApi api)
         var id = Id(order);
         var code = order.GetProperty("code").GetString();
         Assert.Equal(0, State(order));
+        foreach (var item in items)
+        {
+            Assert.Equal(code, (await Item(item)).GetProperty("processCode").GetString());
+        }
 
         await Call("todoProcess/removeItems", new { input = new { id, items = new[] { items[1] } } });
         Assert.Equal(code, (await Item(items[0])).GetProperty("processCode").GetString());
@@ -47,6 +47,8 @@ public class TodoProcessTests(TodoApi api)
         Assert.Equal((3, 0), (State(await Item(items[0])), State(await Item(items[1]))));
         var got = await Get(id);
         Assert.Equal((1, true), (State(got), Has(got, "beginTime")));
+        await Call("todoProcess/addItems", new { input = new { id, items = new[] { items[1] } } });
+        Assert.Equal(code, (await Item(items[1])).GetProperty("processCode").GetString());
 
         var title = TodoApi.Unique("order");
         var updated = await Call("todoProcess/update", new { id, input = new { title, level = 2 } });
