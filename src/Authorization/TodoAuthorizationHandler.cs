@@ -73,7 +73,7 @@ namespace Jalrinix.Todo.Authorization {
                     return item.DutyOfficer.Value == userId.Value;
                 }
             } else {
-                return true;
+                return !item.DutyOfficer.HasValue || item.DutyOfficer.Value == userId.Value;
             }
 
             return false;

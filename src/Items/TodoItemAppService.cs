@@ -164,6 +164,7 @@ public class TodoItemAppService :
         var item = await this._todoItemRepository.FindAsync(input.TodoItemId);
         if (item != null)
         {
+            await AuthorizationService.CheckAsync(new TodoAuthorizationResource { Id = input.TodoItemId }, TodoItemOperations.Complete);
             item.SetOrderCode(input.OrderId, input.OrderCode);
             item.SetState(TodoItemState.Received);
             await this._todoItemRepository.UpdateAsync(item);
@@ -400,12 +401,12 @@ public class TodoItemAppService :
             return;
         }
         int status;
-        if (input.EndEventName.IsNullOrEmpty() || input.EndEventName!.Contains("通过"))
+        if (input.EndEventName.IsNullOrEmpty() || (input.EndEventName!.Contains("通过") && !input.EndEventName.Contains("不通过") && !input.EndEventName.Contains("未通过")))
         {
             Logger.LogInformation($"待办流程通过：{input.EndEventName}！");
             status = 0;//默认通过
         }
-        else if (input.EndEventName.Contains("驳回") || input.EndEventName.Contains("拒绝"))
+        else if (input.EndEventName.Contains("驳回") || input.EndEventName.Contains("拒绝") || input.EndEventName.Contains("不通过") || input.EndEventName.Contains("未通过"))
         {
             Logger.LogInformation($"待办流程不通过：{input.EndEventName}！");
             status = 1;//不通过
@@ -429,6 +430,7 @@ public class TodoItemAppService :
         }
     }
 
+    [Authorize]
     public async Task<DownloadTokenResultDto> GetDownloadTokenAsync()
     {
         var token = Guid.NewGuid().ToString("N");

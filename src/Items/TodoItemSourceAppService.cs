@@ -42,6 +42,7 @@ namespace Jalrinix.Todo.Items {
             return ObjectMapper.Map<TodoItemSource, TodoItemSourceDto>(x);
         }
 
+        [Authorize(TodoPermissions.TodoItemSources.Create)]
         public async Task<TodoItemSourceDto> GetByNameAsync(string name) {
             var x = await _todoItemSourceRepository.FindByNameAsync(name);
             if (x == null) {

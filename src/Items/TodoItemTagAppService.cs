@@ -15,6 +15,7 @@ namespace Jalrinix.Todo.Items {
             _todoItemTagsRepository = todoItemTagsRepository;
         }
 
+        [Authorize(TodoPermissions.TodoItemTags.Create)]
         public async Task<TodoItemTagDto> CreateAsync(CreateTodoItemTagDto input) {
 
             var tag = await _todoItemTagsRepository.GetByNameAsync(input.Name);
@@ -27,6 +28,7 @@ namespace Jalrinix.Todo.Items {
             return ObjectMapper.Map<TodoItemTag, TodoItemTagDto>(tag);
         }
 
+        [Authorize(TodoPermissions.TodoItemTags.Delete)]
         public async Task DeleteAsync(Guid id) {
             await _todoItemTagsRepository.DeleteAsync(id);
         }
@@ -44,6 +46,7 @@ namespace Jalrinix.Todo.Items {
             return new Volo.Abp.Application.Dtos.PagedResultDto<TodoItemTagDto>(count, ObjectMapper.Map<List<TodoItemTag>, List<TodoItemTagDto>>(list));
         }
 
+        [Authorize(TodoPermissions.TodoItemTags.Update)]
         public async Task<TodoItemTagDto> UpdateAsync(Guid id, UpdateTodoItemTagDto input) {
 
             var check = await _todoItemTagsRepository.GetByNameAsync(input.Name);

@@ -152,6 +152,7 @@ public class MaintenancePlanAppService:TodoAppService, IMaintenancePlanAppServic
     }
 
     [UnitOfWork]
+    [Authorize("Todo.Maintenance.Plan.Create")]
     public async Task<MaintenancePlanDto> CreateWithDetailsAsync(CreateMaintenancePlanWithDetailsDto input)
     {
         var entity = await CreateInner(input.Plan);
@@ -218,7 +219,10 @@ public class MaintenancePlanAppService:TodoAppService, IMaintenancePlanAppServic
             {
                 var entity = await _maintenancePlanRepository.FindAsync(item.PlanId);
                 item.Plan = ObjectMapper.Map<MaintenancePlan, MaintenancePlanDto>(entity);
-                plans.Add(item.Plan);
+                if (item.Plan != null)
+                {
+                    plans.Add(item.Plan);
+                }
             }
             else
             {
@@ -252,6 +256,7 @@ public class MaintenancePlanAppService:TodoAppService, IMaintenancePlanAppServic
     }   
    
 
+    [Authorize("Todo.Maintenance.Plan.Update")]
     public async Task SetPlanDetailDutyUserAsync(SetPlanDetailDutyUserDto input)
     {
         var plan = await _maintenancePlanRepository.FindAsync(input.PlanId);
@@ -273,6 +278,7 @@ public class MaintenancePlanAppService:TodoAppService, IMaintenancePlanAppServic
         await _maintenancePlanRepository.UpdateAsync(plan);
     }
     [UnitOfWork]
+    [Authorize("Todo.Maintenance.Plan.Update")]
     public async Task SetPlanDetailDutyUserPatchAsync(SetPlanDetailDutyUserPatchDto input)
     {
         if (input.Items == null) return;

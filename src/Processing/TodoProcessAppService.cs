@@ -102,10 +102,13 @@ public class TodoProcessAppService(
         if (input.Title.IsNullOrEmpty())
         {
             var todoGuid = input.Items?.FirstOrDefault();
-            // If that first id matches no task, the null-forgiving access throws a
-            // NullReferenceException, not a friendly message.
+            // If that first id matches no task, a friendly message says so.
             var todoItem = await _todoItemRepository.FindAsync((Guid)todoGuid);
-            input.Title = todoItem!.Title;
+            if (todoItem == null)
+            {
+                throw new UserFriendlyException(L["TodoItemNotExists"]);
+            }
+            input.Title = todoItem.Title;
         }
 
         var entity = await _todoProcessManager.CreateAsync(input.Title, input.Description, input.DutyOrganizationUnit,

@@ -116,8 +116,11 @@ namespace Jalrinix.Todo.ProjectTemplates
         {
             var entity = await Repository.GetAsync(id);
 
-            // Unlike create, update runs no title uniqueness check and no template existence
-            // check.
+            // A changed title must stay unique within the item's template, as on create.
+            if (entity.Title != input.Title && !await ProjectTemplateDetailManager.CheckTitleAsync(entity.TemplateId, input.Title))
+            {
+                throw new UserFriendlyException(L["NameAlreadyExisted", input.Title], null, null, null, LogLevel.Warning);
+            }
             entity.SetTitle(input.Title);
             entity.Description = input.Description;
 

@@ -106,9 +106,12 @@ namespace Jalrinix.Todo.ProjectTemplates
         /// <exception cref="UserFriendlyException"></exception>
         public async Task<ProjectTemplateDetailGroupDto> UpdateAsync(System.Guid id, UpdateProjectTemplateDetailGroupDto input)
         {
-            // Unlike create, the new name is not checked for duplicates within the template before
-            // it is assigned.
+            // As on create, a changed name must stay unique within the group's template.
             var entity = await Repository.GetAsync(id);
+            if (entity.Name != input.Name && !await ProjectTemplateDetailGroupManager.CheckNameAsync(entity.TemplateId, input.Name))
+            {
+                throw new UserFriendlyException(L["NameAlreadyExisted", input.Name], null, null, null, LogLevel.Warning);
+            }
 
             entity.Name = input.Name;
             entity.ParentId = input.ParentId;

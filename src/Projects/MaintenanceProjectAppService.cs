@@ -98,10 +98,18 @@ public class MaintenanceProjectAppService : TodoAppService, IMaintenanceProjectA
     {
         // The plan is loaded again here, so this method may be called without a prior existence
         // check, as the template paths do. A missing plan or a device absent from the plan details
-        // fails with a null dereference rather than a friendly message.
+        // fails with a friendly message.
         var plan =await _maintenancePlanRepository.FindAsync(input.PlanId); 
+        if (plan == null)
+        {
+            throw new UserFriendlyException(L["MaintenancePlanNotExist", input.PlanId.ToString()], logLevel: Microsoft.Extensions.Logging.LogLevel.Warning);
+        }
         await _maintenancePlanRepository.EnsureCollectionLoadedAsync(plan, x => x.Details);
         var planDetail = plan.Details.FirstOrDefault(x => x.DeviceId == input.DeviceId);
+        if (planDetail == null)
+        {
+            throw new UserFriendlyException("检修计划中没有该设备", logLevel: Microsoft.Extensions.Logging.LogLevel.Warning);
+        }
         // Dates on the plan detail override the dates sent by the caller. Caller dates are kept
         // only where the plan leaves them empty.
         if (planDetail.PlanStartTime.HasValue)
@@ -230,11 +238,11 @@ public class MaintenanceProjectAppService : TodoAppService, IMaintenanceProjectA
 
     private string GetUserName(Guid userId)
     {
-        // GetFullName is called on the lookup result, so a designer id with no user fails here.
+        // A designer id with no user gives no name.
         return AsyncHelper.RunSync(() =>
         {
             return _userAppService.FindByIdAsync(userId);
-        }).GetFullName();
+        })?.GetFullName();
     }
 
     /// <summary>
@@ -429,9 +437,9 @@ public class MaintenanceProjectAppService : TodoAppService, IMaintenanceProjectA
 
     private MaintenanceProjectGroup CreateGroup(List<MaintenanceProjectGroup> groups, Guid projectId, string level1, Guid? parentId = null)
     {
-        // Lookup is by name only across all levels. A name reused at a different depth, or under
-        // another parent, returns the existing group and keeps its original parent.
-        var group = groups.FirstOrDefault(x => x.Name == level1);
+        // Lookup is by name under the same parent, so a name reused under another parent gets a
+        // group of its own.
+        var group = groups.FirstOrDefault(x => x.Name == level1 && x.ParentId == parentId);
         if (group == null)
         {
             group = new MaintenanceProjectGroup(GuidGenerator.Create(), projectId, level1, parentId, CurrentTenant.Id);

@@ -52,6 +52,9 @@ public class MaintenancePlanTests(TodoApi api)
         var id = await NewPlan();
         Assert.Equal(Device, S(Assert.Single(await Details(id)), "deviceId"));
 
+        await api.FailAsync(HttpStatusCode.Forbidden, "maintenancePlan/setPlanDetailDutyUser", new { input = new { planId = id, deviceId = Device, userId = Zhao } }, Wang, P);
+        await api.FailAsync(HttpStatusCode.Forbidden, "maintenancePlan/setPlanDetailDutyUserPatch", new { input = new { items = new[] { new { planId = id, deviceId = Device, userId = Zhao } } } }, Wang, P);
+        Assert.Equal("", S(Assert.Single(await Details(id)), "dutyUserName"));
         await Go("setPlanDetailDutyUser", new { planId = id, deviceId = Device, userId = Zhao });
         Assert.Equal("赵六", S(Assert.Single(await Details(id)), "dutyUserName"));
         Assert.Equal((true, false), (await Mine(id, Zhao), await Mine(id, Wang)));
@@ -100,5 +103,6 @@ public class MaintenancePlanTests(TodoApi api)
         await NewPlan(title);
         Assert.Contains(title, await api.FailAsync(HttpStatusCode.Forbidden, "maintenancePlan/create", new { input = new { title, organizationUnitId = Root } }, Wang, All));
         await api.FailAsync(HttpStatusCode.Forbidden, "maintenancePlan/create", new { input = new { title = Unique("plan"), organizationUnitId = Root } }, Wang, P);
+        await api.FailAsync(HttpStatusCode.Forbidden, "maintenancePlan/createWithDetails", new { input = new { plan = new { title = Unique("plan"), organizationUnitId = Root }, details = Rows() } }, Wang, P);
     }
 }

@@ -65,6 +65,9 @@ public class MaintenanceProjectTests(TodoApi api)
 
         await Call(Pj + "delete", new { id });
         await api.FailAsync(HttpStatusCode.NotFound, Pj + "get", new { id }, Wang, All);
+
+        Id(await Go(Pj + "create", Input(plan), Guid.NewGuid()));
+        Assert.Equal("", S(Assert.Single(Items(await Go(Pj + "getList", new { planId = plan }))), "designerName"));
     }
 
     [Fact]
@@ -106,17 +109,19 @@ public class MaintenanceProjectTests(TodoApi api)
         var result = await Go(Pj + "createWithDetails", new
         {
             templateId = await NewTemplate(), project = Input(await NewPlan()),
-            details = new object[] { new { title = "AB", groupLevel1 = "A", groupLevel2 = "B", spareParts = new[] { new { name = "belt", count = 1 } } }, new { title = "A", groupLevel1 = "A" } }
+            details = new object[] { new { title = "AB", groupLevel1 = "A", groupLevel2 = "B", spareParts = new[] { new { name = "belt", count = 1 } } }, new { title = "A", groupLevel1 = "A" }, new { title = "CB", groupLevel1 = "C", groupLevel2 = "B" } }
         });
         var id = Id(result.GetProperty("project"));
 
         var groups = await Groups(id);
-        var (a, b) = (Named(groups, "A"), Named(groups, "B"));
-        Assert.Equal((2, "", Id(a)), (groups.Length, S(a, "parentId"), S(b, "parentId")));
+        var (a, c) = (Named(groups, "A"), Named(groups, "C"));
+        string B(JsonElement parent) => Id(groups.Single(x => S(x, "name") == "B" && S(x, "parentId") == Id(parent)));
+        Assert.Equal((4, ""), (groups.Length, S(a, "parentId")));
 
         var details = await Details(id);
         var ab = Named(details, "AB", "title");
-        Assert.Equal((Id(b), Id(a), "belt"), (S(ab, "groupId"), S(Named(details, "A", "title"), "groupId"), S(Items(ab, "spareParts")[0], "name")));
+        Assert.Equal((B(a), Id(a), B(c), "belt"),
+            (S(ab, "groupId"), S(Named(details, "A", "title"), "groupId"), S(Named(details, "CB", "title"), "groupId"), S(Items(ab, "spareParts")[0], "name")));
     }
 
     [Fact]

@@ -116,10 +116,16 @@ public class ProjectTemplateTests(TodoApi api)
 
         await Create(Det, new { templateId = t1, title = "D" });
         await Fail(Det, "create", new { input = new { templateId = t1, title = "D" } });
-        await Create(Det, new { templateId = t2, title = "D" });
+        var e = await Create(Det, new { templateId = t2, title = "D" });
+        await Create(Det, new { templateId = t2, title = "E" });
+        await Call(Det, "update", new { id = e, input = new { title = "D", description = "d" } });
+        await Fail(Det, "update", new { id = e, input = new { title = "E" } });
         await Create(Grp, new { templateId = t1, name = "G" });
         await Fail(Grp, "create", new { input = new { templateId = t1, name = "G" } });
-        await Create(Grp, new { templateId = t2, name = "G" });
+        var h = await Create(Grp, new { templateId = t2, name = "G" });
+        await Create(Grp, new { templateId = t2, name = "H" });
+        await Call(Grp, "update", new { id = h, input = new { name = "G", description = "d" } });
+        await Fail(Grp, "update", new { id = h, input = new { name = "H" } });
 
         await Fail(Tp, "create", new { input = new { title = Unique("tpl") } }, T);
     }

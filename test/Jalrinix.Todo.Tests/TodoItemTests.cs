@@ -6,7 +6,7 @@ namespace Jalrinix.Todo.Tests;
 [Collection(nameof(TodoApi))]
 public class TodoItemTests(TodoApi api)
 {
-    const string P = "Todo.TodoItems,Todo.TodoItems.Update,Todo.TodoItems.Delete,Todo.TodoItemSources,Todo.TodoItemSources.Create,Todo.TodoItemSources.Update,Todo.TodoItemSources.Delete";
+    const string P = "Todo.TodoItems,Todo.TodoItems.Update,Todo.TodoItems.Delete,Todo.TodoItemSources,Todo.TodoItemSources.Create,Todo.TodoItemSources.Update,Todo.TodoItemSources.Delete,Todo.TodoItemTags.Create,Todo.TodoItemTags.Update,Todo.TodoItemTags.Delete";
     static readonly Guid U = TodoApi.Wang;
     const HttpStatusCode Forbidden = HttpStatusCode.Forbidden;
 
@@ -49,10 +49,6 @@ public class TodoItemTests(TodoApi api)
         Assert.Equal(("pump 2", 3), (S(updated, "title"), updated.GetProperty("priority").GetInt32()));
         Assert.Equal("leak", S(await Get(id), "description"));
 
-        await Call("todoItem/createOrder", new { input = new { todoItemId = id, orderId = "o1", orderCode = "WO-TEST-1" } });
-        got = await Get(id);
-        Assert.Equal(("WO-TEST-1", 2), (S(got, "orderCode"), got.GetProperty("state").GetInt32()));
-
         await Call("todoItem/delete", new { id });
         await Fail("todoItem/get", new { id });
     }
@@ -90,7 +86,7 @@ public class TodoItemTests(TodoApi api)
     }
 
     [Fact]
-    public async Task Only_the_creator_completes_and_cancels_completion()
+    public async Task Only_the_creator_completes_cancels_completion_and_records_a_work_order()
     {
         var id = Id(await Item(U));
         await api.FailAsync(Forbidden, "todoItem/completeItem", new { input = new { id } }, TodoApi.Zhao, P);
@@ -105,6 +101,13 @@ public class TodoItemTests(TodoApi api)
         Assert.Equal(1, await State(id));
         await Call("todoItem/cancelCompleted", new { input = new { id } });
         Assert.Equal(0, await State(id));
+
+        object Order(string code) => new { input = new { todoItemId = id, orderId = "o1", orderCode = code } };
+        await api.FailAsync(Forbidden, "todoItem/createOrder", Order("WO-OTHER"), TodoApi.Zhao, P);
+        Assert.Equal(0, await State(id));
+        await Call("todoItem/createOrder", Order("WO-TEST-1"));
+        got = await Get(id);
+        Assert.Equal(("WO-TEST-1", 2), (S(got, "orderCode"), got.GetProperty("state").GetInt32()));
     }
 
     [Fact]
@@ -118,6 +121,7 @@ public class TodoItemTests(TodoApi api)
         } };
 
         await Call("todoItem/workflowCallback", Callback("审批驳回"));
+        await Call("todoItem/workflowCallback", Callback("审批不通过"));
         Assert.Equal(0, await State(id));
 
         await Call("todoItem/workflowCallback", Callback("审批通过"));
@@ -218,5 +222,12 @@ public class TodoItemTests(TodoApi api)
         await api.FailAsync(Forbidden, "todoItem/get", new { id = Guid.NewGuid() }, U, "Todo.TodoItems.Update");
         await api.FailAsync(Forbidden, "todoItemSource/create", new { input = new { name = TodoApi.Unique("src") } }, U, "Todo.TodoItemSources");
         await api.FailAsync(HttpStatusCode.Unauthorized, "todoItem/getList", new { input = new { } });
+        await api.FailAsync(HttpStatusCode.Unauthorized, "todoItem/getDownloadToken", new { });
+        await api.FailAsync(HttpStatusCode.Unauthorized, "todoItemSource/getByName", new { name = TodoApi.Unique("src") });
+        await api.FailAsync(Forbidden, "todoItemSource/getByName", new { name = TodoApi.Unique("src") }, U, "Todo.TodoItemSources");
+        await api.FailAsync(HttpStatusCode.Unauthorized, "todoItemTag/create", new { input = new { name = TodoApi.Unique("tag") } });
+        var tag = Id(await Call("todoItemTag/create", new { input = new { name = TodoApi.Unique("tag") } }));
+        await api.FailAsync(Forbidden, "todoItemTag/update", new { id = tag, input = new { name = TodoApi.Unique("tag") } }, U, "Todo.TodoItemTags.Create");
+        await api.FailAsync(Forbidden, "todoItemTag/delete", new { id = tag }, U, "Todo.TodoItemTags.Create");
     }
 }

@@ -83,6 +83,18 @@ public class TodoProcessTests(TodoApi api)
     }
 
     [Fact]
+    public async Task Without_a_duty_unit_only_the_duty_officer_ends_items()
+    {
+        var items = await Items();
+        await Call("todoProcess/create", new { input = new { title = TodoApi.Unique("order"), dutyOfficer = Zhao, items } });
+
+        await api.FailAsync(HttpStatusCode.Forbidden, "todoProcess/endTodo", new { input = new { todoItemId = items[0] } }, Wang, P);
+        Assert.Equal(0, State(await Item(items[0])));
+        await Call("todoProcess/endTodo", new { input = new { todoItemId = items[0] } }, Zhao);
+        Assert.Equal(4, State(await Item(items[0])));
+    }
+
+    [Fact]
     public async Task Create_without_items_and_calls_without_permission_are_refused()
     {
         await api.FailAsync(HttpStatusCode.Forbidden, "todoProcess/create", new { input = new { title = "t", items = Array.Empty<Guid>() } }, Wang, P);
