@@ -66,7 +66,7 @@ public class MaintenanceProjectTests(TodoApi api)
         await Call(Pj + "delete", new { id });
         await api.FailAsync(HttpStatusCode.NotFound, Pj + "get", new { id }, Wang, All);
 
-        Id(await Go(Pj + "create", Input(plan), Guid.NewGuid()));
+        await Go(Pj + "create", Input(plan), Guid.NewGuid());
         Assert.Equal("", S(Assert.Single(Items(await Go(Pj + "getList", new { planId = plan }))), "designerName"));
     }
 
